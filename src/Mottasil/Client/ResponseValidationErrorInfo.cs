@@ -1,0 +1,24 @@
+using System;
+using System.Text.Json.Serialization;
+
+namespace EvreVex.Vcp.Sms.Mottasil.Client
+{
+    /// <summary>
+    /// One field-level validation failure. Members lists the request fields it refers to.
+    /// </summary>
+    [Serializable]
+    public class ResponseValidationErrorInfo
+    {
+        /// <summary>
+        /// The validation message
+        /// </summary>
+        [JsonPropertyName("message")]
+        public string Message { get; internal set; }
+
+        /// <summary>
+        /// The fields related to validation
+        /// </summary>
+        [JsonPropertyName("members")]
+        public string[] Members { get; internal set; }
+    }
+}
