@@ -7,6 +7,7 @@ namespace EvreVex.Vcp.Sms.Mottasil.Client
         /// <summary>
         /// Information about the error, if the request was not successful.
         /// </summary>
+        [JsonInclude]
         [JsonPropertyName("error")]
         public ResponseErrorData Error { get; internal set; }
 

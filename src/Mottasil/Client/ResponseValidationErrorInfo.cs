@@ -12,12 +12,14 @@ namespace EvreVex.Vcp.Sms.Mottasil.Client
         /// <summary>
         /// The validation message
         /// </summary>
+        [JsonInclude]
         [JsonPropertyName("message")]
         public string Message { get; internal set; }
 
         /// <summary>
         /// The fields related to validation
         /// </summary>
+        [JsonInclude]
         [JsonPropertyName("members")]
         public string[] Members { get; internal set; }
     }

@@ -1,12 +1,13 @@
+using System.Text.Json.Serialization;
+
 namespace EvreVex.Vcp.Sms.Mottasil.Client
 {
-    /// <summary>
-    /// Id and RefId have no JsonPropertyName, so they bind only to matching property names.
-    /// </summary>
     public class SendSmsResponse : BaseResponse
     {
+        [JsonPropertyName("id")]
         public int Id { get; set; }
 
+        [JsonPropertyName("refId")]
         public string RefId { get; set; }
     }
 }

@@ -15,6 +15,7 @@ namespace EvreVex.Vcp.Sms.Mottasil.Client
             Code = "TooManyRequests";
         }
 
+        [JsonInclude]
         [JsonPropertyName("retryAfter")]
         public TimeSpan? RetryAfter { get; internal set; }
     }
