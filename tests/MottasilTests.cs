@@ -1,7 +1,12 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json;
+using EvreVex.Vcp.Sms.Mottasil.Client;
 using Ixtetor.Vcp.Modularity;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
 using MottasilGateway;
 using Xunit;
 
@@ -31,12 +36,73 @@ public sealed class MottasilTests : IDisposable
             new SmsProviderConfiguration { ServiceUrl = url, AppKey = appKey, AppSecret = appSecret })
         .BuildServiceProvider();
 
+    private Task Send(ServiceProvider host, string text = "Hello", params object[] ids)
+    {
+        var sms = new SmsMessage("+963911000111", text);
+        if (ids.Length > 0)
+            sms.Properties["Id"] = ids[0];
+        return host.GetRequiredService<SmsSender>().SendAsync(sms);
+    }
+
+    private Task<SendSmsResponse> SendWithClient(string text) =>
+        new MottasilSmsClient(url, Key, NullLogger<MottasilSmsClient>.Instance)
+            .SendAsync(new SendSmsRequest { To = "+963911000111", Text = text, RefId = "order-17" });
+
+    [Fact]
+    public async Task ClientGetsIdAndRefIdBack()
+    {
+        var response = await SendWithClient("Hello");
+        Assert.True(response.IsSuccess());
+        Assert.Equal((1, "order-17"), (response.Id, response.RefId));
+    }
+
     [Fact]
     public async Task HostSendsThroughMottasilWithIdAsRefId()
     {
-        var sms = new SmsMessage("+963911000111", "Hello");
-        sms.Properties["Id"] = "order-17";
-        await Host().GetRequiredService<SmsSender>().SendAsync(sms);
+        await Send(Host(), "Hello", "order-17");
         Assert.Equal("id:1 refId:order-17 to:+963911000111 text:Hello", printed.ToString().Trim());
+    }
+
+    [Fact]
+    public async Task ModuleRegistersProviderAndGeneratesMissingRefIds()
+    {
+        var host = Host();
+        Assert.Equal([typeof(MottasilSmsProvider)], host.GetRequiredService<IOptions<VcpSmsOptions>>().Value.Providers);
+        await Send(host);
+        await Send(host, "Hello", [null]);
+        await Send(host, "Hello", " ");
+        var refIds = printed.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(line => line.Split(' ')[1][6..]).ToList();
+        Assert.Equal(3, refIds.Distinct().Count());
+        Assert.All(refIds, refId => Assert.True(Guid.TryParse(refId, out _)));
+    }
+
+    [Fact]
+    public async Task ErrorBodyIsNotSuccessAndBecomesSmsSendException()
+    {
+        var response = await SendWithClient("");
+        Assert.False(response.IsSuccess());
+        Assert.Equal("InvalidRequest", response.Error.Code);
+        Assert.Equal(["text"], response.Error.ValidationErrors.Single().Members);
+
+        var e = await Assert.ThrowsAsync<SmsSendException>(() => Send(Host(), ""));
+        Assert.Equal(("InvalidRequest", "The message is not valid.", LogLevel.Warning), (e.Code, e.Message, e.LogLevel));
+        Assert.Equal("phoneNumber:+963911000111,errCode:InvalidRequest,errMsg:The message is not valid.", e.Details);
+        Assert.Empty(printed.ToString());
+    }
+
+    [Fact]
+    public async Task KeyIsAppKeyElseAppSecretAndWrongKeyThrows()
+    {
+        await Send(Host(null, Key));
+        await Send(Host(Key, "other"));
+        var e = await Assert.ThrowsAsync<HttpRequestException>(() => Send(Host("", Key)));
+        Assert.Equal(HttpStatusCode.Unauthorized, e.StatusCode);
+    }
+
+    [Fact]
+    public void TooManyRequestsKeepsCodeAndReadsRetryAfter()
+    {
+        var error = JsonSerializer.Deserialize<TooManyRequestsErrorData>("""{"retryAfter":"00:00:30"}""");
+        Assert.Equal(("TooManyRequests", TimeSpan.FromSeconds(30)), (error.Code, error.RetryAfter));
     }
 }
