@@ -38,7 +38,8 @@ namespace MottasilGateway
                             .Where(m => string.IsNullOrEmpty(m.Value)).Select(m => m.Key).ToArray();
                         object answer;
                         if (empty.Length > 0)
-                            answer = new { Error = new { Code = "InvalidRequest", Message = "The message is not valid.", ValidationErrors = empty.Select(m => new { Message = m + " is required.", Members = new[] { m } }) } };
+                            answer = new { Error = new { Code = "InvalidRequest", Message = "The message is not valid.",
+                                ValidationErrors = empty.Select(m => new { Message = m + " is required.", Members = new[] { m } }) } };
                         else
                         {
                             answer = new { Id = ++lastId, message.RefId };
