@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text.Json;
 using EvreVex.Vcp.Sms.Mottasil.Client;
@@ -64,7 +65,7 @@ public sealed class MottasilTests : IDisposable
     }
 
     [Fact]
-    public async Task ModuleRegistersProviderAndGeneratesMissingRefIds()
+    public async Task ModuleRegistersProviderAndGeneratesMissingRefIdsOverOneConnection()
     {
         var host = Host();
         Assert.Equal([typeof(MottasilSmsProvider)], host.GetRequiredService<IOptions<VcpSmsOptions>>().Value.Providers);
@@ -74,6 +75,8 @@ public sealed class MottasilTests : IDisposable
         var refIds = printed.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(line => line.Split(' ')[1][6..]).ToList();
         Assert.Equal(3, refIds.Distinct().Count());
         Assert.All(refIds, refId => Assert.True(Guid.TryParse(refId, out _)));
+        Assert.Single(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(),
+            c => c.RemoteEndPoint.Port == new Uri(url).Port && c.State == TcpState.Established);
     }
 
     [Fact]

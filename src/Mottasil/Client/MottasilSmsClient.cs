@@ -7,8 +7,8 @@ using Microsoft.Extensions.Logging.Abstractions;
 namespace EvreVex.Vcp.Sms.Mottasil.Client
 {
     /// <summary>
-    /// Sends one message per call to the gateway. Each instance owns its own HttpClient, which is
-    /// created once and never disposed here.
+    /// Sends one message per call to the gateway. All instances share one HttpClient, so its
+    /// connections are pooled and reused.
     /// </summary>
     public class MottasilSmsClient
     {
@@ -16,15 +16,13 @@ namespace EvreVex.Vcp.Sms.Mottasil.Client
         private readonly string apiKey;
         private readonly ILogger<MottasilSmsClient> logger;
 
-        private readonly System.Net.Http.HttpClient _client;
+        private static readonly System.Net.Http.HttpClient _client = new System.Net.Http.HttpClient();
 
         public MottasilSmsClient(string serviceUrl, string apiKey, ILogger<MottasilSmsClient> logger)
         {
             this.serviceUrl = serviceUrl;
             this.apiKey = apiKey;
             this.logger = logger;
-
-            _client = new System.Net.Http.HttpClient();
         }
 
         public virtual async Task<SendSmsResponse> SendAsync(SendSmsRequest request)
