@@ -1,8 +1,8 @@
-using System;
+using System.Net.Http;
+using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Logging.Abstractions;
 
 namespace EvreVex.Vcp.Sms.Mottasil.Client
 {
@@ -16,7 +16,7 @@ namespace EvreVex.Vcp.Sms.Mottasil.Client
         private readonly string apiKey;
         private readonly ILogger<MottasilSmsClient> logger;
 
-        private static readonly System.Net.Http.HttpClient _client = new System.Net.Http.HttpClient();
+        private static readonly HttpClient _client = new HttpClient();
 
         public MottasilSmsClient(string serviceUrl, string apiKey, ILogger<MottasilSmsClient> logger)
         {
@@ -27,16 +27,14 @@ namespace EvreVex.Vcp.Sms.Mottasil.Client
 
         public virtual async Task<SendSmsResponse> SendAsync(SendSmsRequest request)
         {
-            System.Net.Http.HttpRequestMessage httpRequest = new System.Net.Http.HttpRequestMessage(
-                System.Net.Http.HttpMethod.Post,
+            HttpRequestMessage httpRequest = new HttpRequestMessage(
+                HttpMethod.Post,
                 serviceUrl.TrimEnd('/') + "/api/v1/message"
             );
             httpRequest.Headers.Add("X-API-KEY", apiKey);
 
             // Set the JSON payload to the request
-            var jsonPayload = JsonSerializer.Serialize(request);
-            var requestContent = new System.Net.Http.StringContent(jsonPayload, System.Text.Encoding.UTF8, "application/json");
-            httpRequest.Content = requestContent;
+            httpRequest.Content = new StringContent(JsonSerializer.Serialize(request), Encoding.UTF8, "application/json");
 
             // Send the request and get the response
             var response = await _client.SendAsync(httpRequest);
