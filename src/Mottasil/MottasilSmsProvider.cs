@@ -1,6 +1,5 @@
 using EvreVex.Vcp.IdGenerator;
 using EvreVex.Vcp.Sms.Mottasil.Client;
-using System.Text.Json.Serialization;
 using System;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
